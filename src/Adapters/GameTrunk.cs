@@ -7,6 +7,7 @@ using GameCore.HotUpdate.ReduxUI;
 using HarmonyLib;
 using Il2CppInterop.Runtime;
 using TrunkAnywhere.Core;
+using Texts = TrunkAnywhere.Core.Texts;
 using UnityEngine;
 
 namespace TrunkAnywhere.Adapters;
