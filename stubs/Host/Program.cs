@@ -52,8 +52,10 @@ while (Console.ReadLine() is { } line)
     if (words.Length == 0)
         continue;
     int frames;
+    KeyCode pressed;
     try
     {
+        pressed = words is ["key", var key] ? Enum.Parse<KeyCode>(key, ignoreCase: true) : KeyCode.None;
         frames = Act(words, line);
     }
     catch (Exception ex) when (ex is FormatException or ArgumentException or InvalidOperationException)
@@ -63,7 +65,7 @@ while (Console.ReadLine() is { } line)
     }
     for (var frame = 0; frame < frames; frame++)
     {
-        Input.PressedThisFrame = frame == 0 && words is ["key", var key] ? Enum.Parse<KeyCode>(key, ignoreCase: true) : KeyCode.None;
+        Input.PressedThisFrame = frame == 0 ? pressed : KeyCode.None;
         Time.unscaledTime += FrameSeconds;
         HotKeyManager.Instance.Update();
         foreach (var component in chainloader.Components)
@@ -79,8 +81,7 @@ int Act(string[] words, string line)
     var ui = ReduxUISystem.Instance;
     switch (words)
     {
-        case ["key", var key]:
-            Enum.Parse<KeyCode>(key, ignoreCase: true);
+        case ["key", _]:
             return 1;
         case ["frames", var count]:
             return int.Parse(count);
