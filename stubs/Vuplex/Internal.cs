@@ -1,6 +1,6 @@
 /*
- * Stand-in for Vuplex.WebView.Internal: the web view itself. A script it is asked to run is kept
- * and its first line printed; a message the page posts is handed to the game's page handler.
+ * Stand-in for Vuplex.WebView.Internal: the web view itself. A script it is asked to run is not
+ * run but its first line printed; a message the page posts is handed to the game's page handler.
  */
 using System.Runtime.CompilerServices;
 
@@ -8,13 +8,10 @@ namespace Vuplex.WebView.Internal;
 
 public class BaseWebView : IWebView
 {
-    public List<string> Scripts { get; } = [];
-
     public event Action<string>? MessageEmitted;
 
     public void ExecuteJavaScript(string javaScript, Action<string> callback)
     {
-        Scripts.Add(javaScript);
         Console.WriteLine($"[web view] runs a script: {javaScript.Split('\n')[0]} ...");
         callback?.Invoke("");
     }

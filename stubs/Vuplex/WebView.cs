@@ -1,6 +1,6 @@
 /*
- * Stand-in for Vuplex.WebView: the web view behind the game's web UI. It is no browser: it keeps
- * and prints the scripts it is asked to run.
+ * Stand-in for Vuplex.WebView: the web view behind the game's web UI. It is no browser: it prints
+ * the scripts it is asked to run.
  */
 namespace Vuplex.WebView;
 
