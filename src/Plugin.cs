@@ -31,15 +31,15 @@ public sealed class Plugin : BasePlugin
             """);
 
         var trunkLog = new TrunkLog(Log, System.IO.Path.Combine(Paths.BepInExRootPath, "trunk-anywhere.log"));
-        var pin = new Harmony(Guid);
+        var harmony = new Harmony(Guid);
         var session = new TrunkSession(new GameTrunk(trunkLog.Write), trunkLog.Write);
         // This line is written after the session is built but before any hooks are applied, so
         // hook messages come after it in the log.
         trunkLog.Write($"===== Trunk Anywhere {Version} started");
-        UnpaidGuard.Apply(pin, trunkLog.Write);
-        BackpackHooks.Apply(pin, trunkLog.Write);
-        InputHooks.Apply(pin, trunkLog.Write);
-        PageMessages.Apply(pin, trunkLog.Write);
+        UnpaidGuard.Apply(harmony, trunkLog.Write);
+        BackpackHooks.Apply(harmony, trunkLog.Write);
+        InputHooks.Apply(harmony, trunkLog.Write);
+        PageMessages.Apply(harmony, trunkLog.Write);
         OptionalLive.Watch(key, keyCode => { session.UseKey(keyCode); trunkLog.Write($"trunk key {keyCode}"); });
 
         // The static fields are set before AddComponent so they already hold their values when the
