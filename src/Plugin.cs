@@ -13,7 +13,7 @@ using UnityEngine;
 namespace TrunkAnywhere;
 
 [BepInPlugin(Guid, "Trunk Anywhere", Version)]
-[BepInDependency("com.dev.survivallog.exiledtoolkit", BepInDependency.DependencyFlags.SoftDependency)]
+[BepInDependency(OptionalLive.ToolkitGuid, BepInDependency.DependencyFlags.SoftDependency)]
 public sealed class Plugin : BasePlugin
 {
     private const string Guid = "com.dev.survivallog.trunkanywhere";
@@ -22,7 +22,7 @@ public sealed class Plugin : BasePlugin
     public override void Load()
     {
         if (!OptionalLive.IsToolkitInstalled)
-            Log.LogInfo("Exiled's Toolkit is not installed, so settings are read once at start. Install Toolkit 0.4.0 or newer to change settings in game without a restart.");
+            Log.LogInfo(OptionalLive.MissingNote);
 
         // F6 is the default key, and OptionalLive watches this bound entry below.
         var key = Config.Bind("Controls", "TrunkKey", KeyCode.F6, """
