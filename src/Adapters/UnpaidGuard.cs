@@ -66,10 +66,10 @@ internal static class UnpaidGuard
                 return true;
             }
 
-            var fromTrunk = MoveGuard.Decide(
+            var verdict = MoveGuard.Decide(
                 new ItemMove(ac.FromOwnerId, ac.ToOwnerId, IsUnpaid(state.OwnerCache, ac.FromOwnerId, ac.ItemId)),
                 VehicleConfig.TrunkOwnerId);
-            if (fromTrunk == MoveVerdict.Allow)
+            if (verdict == MoveVerdict.Allow)
             {
                 return true;
             }
