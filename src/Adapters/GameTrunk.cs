@@ -60,13 +60,13 @@ internal sealed class GameTrunk(Action<string> log)
         try
         {
             Il2CppSystem.Collections.Generic.List<string> names = new();
-            List<string> names2 = new();
+            List<string> windowNames = new();
             GameSingleton.Existing<ReduxUISystem>()?.GetOpenUITypeNames(names);
             for (int i = 0; i < names.Count; i++)
             {
-                names2.Add(names[i]);
+                windowNames.Add(names[i]);
             }
-            return names2.Count == 0 ? "none" : string.Join(", ", names2);
+            return windowNames.Count == 0 ? "none" : string.Join(", ", windowNames);
         }
         catch (Exception ex)
         {
