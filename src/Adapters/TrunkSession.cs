@@ -149,14 +149,14 @@ internal sealed class TrunkSession
                 _game.AskForTrunk();
                 return;
             case OpenCommand.AskForTrunkAgain:
-                _log("the trunk view did not show within 30 frames, asking once more");
+                _log($"the trunk view did not show within {OpenSequence.OpenFrameLimit} frames, asking once more");
                 _game.AskForTrunk();
                 return;
             case OpenCommand.ReportOpened:
                 _log("trunk view open");
                 return;
             case OpenCommand.ReportBackpackStuck:
-                _log("your backpack did not close within 60 frames, so the trunk was not opened");
+                _log($"your backpack did not close within {OpenSequence.CloseFrameLimit} frames, so the trunk was not opened");
                 return;
             case OpenCommand.ReportTrunkMissing:
                 _log($"the trunk view did not show after two asks, or opened without the mod seeing it; bag screen now {_game.ReadBag()}");
@@ -169,7 +169,7 @@ internal sealed class TrunkSession
     // Names what else is open when a press is ignored for a reason.
     private string OpenWindowsNote(PressDecision decision)
     {
-        if (decision is not PressDecision.Ignore ignore || ignore.Reason == default)
+        if (decision is not PressDecision.Ignore ignore || ignore.Reason == IgnoreReason.NoGame)
         {
             return "";
         }
